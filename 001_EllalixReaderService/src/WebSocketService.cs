@@ -455,7 +455,7 @@ namespace Ellalix.ReaderService
                             {
                                 IDCardReader.ReaderStyle = InputStyle;
                             }
-                            SecondCardHelper IDCard = IDCardReader.ReadIDCard(InputStyle);
+                            IDCardHelper.IDCardContext IDCard = IDCardReader.ReadIDCard(InputStyle);
                             IDContent = JsonHelper.ToJson(IDCard);
                         }
                         catch (Exception ex)
