@@ -1,6 +1,7 @@
 // Stand-in for SuperSocket.WebSocket (no registry here serves it): only the members that
 // WebSocketService and EllalixReaderService use. The socket work is handed to the served
-// package WebSocketSharp-netstandard.
+// package WebSocketSharp-netstandard. ServerConfig's request and buffer sizes are kept but not
+// applied: WebSocketSharp sizes its own buffers and takes messages of any length.
 using System.Net;
 using SuperSocket.SocketBase;
 using SuperSocket.SocketBase.Config;
