@@ -13,7 +13,7 @@ namespace Ellalix.ReaderService.Tests
     /// </summary>
     public class IDCardTests : ReaderClient
     {
-        private static readonly string[] Fields = { "张三", "男", "汉", "19900101", "北京市东城区景山前街4号", "110101199001011234", "北京市公安局东城分局", "20200101", "20400101" };
+        private readonly string[] Fields = { "张三", "男", "汉", "19900101", "北京市东城区景山前街4号", "110101199001011234", "北京市公安局东城分局", "20200101", "20400101" };
         private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly string photo;
 
@@ -26,9 +26,14 @@ namespace Ellalix.ReaderService.Tests
                 head.SetPixel(1, 2, Color.Red);
                 head.Save(photo, ImageFormat.Bmp);
             }
+            Environment.SetEnvironmentVariable("IDCARD_FILE", Path.Combine(folder, "card.txt"));
+            PutCard();
+        }
+
+        private void PutCard()
+        {
             File.WriteAllLines(Path.Combine(folder, "card.txt"), Fields);
             File.AppendAllText(Path.Combine(folder, "card.txt"), photo + "\n");
-            Environment.SetEnvironmentVariable("IDCARD_FILE", Path.Combine(folder, "card.txt"));
         }
 
         public override void Dispose()
@@ -53,7 +58,13 @@ namespace Ellalix.ReaderService.Tests
         public void ReadsTheCardThroughCVR() => AssertCard("CVR");
 
         [Fact]
-        public void ReadsTheCardThroughICR() => AssertCard("ICR");
+        public void ReadsTheCardThroughICR()
+        {
+            // 䶮 is not in GB2312, which only the CVR reader speaks: the name shows which reader read.
+            Fields[0] = "李䶮";
+            PutCard();
+            AssertCard("ICR");
+        }
 
         [Fact]
         public void AnswersNullWithoutACard()
