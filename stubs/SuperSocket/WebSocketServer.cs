@@ -32,59 +32,23 @@ namespace SuperSocket.WebSocket
     public delegate void SessionHandler<T>(WebSocketSession session, T value);
 
     /// <summary>
-    /// One connected client, carried by a WebSocketSharp connection.
+    /// One connected client. Host and RemoteEndPoint are read when it connects, so they still
+    /// answer once its socket is closed.
     /// </summary>
     public class WebSocketSession
     {
-        private readonly Connection connection;
+        private readonly System.Action<string> send;
 
-        internal WebSocketSession(Connection connection)
+        internal WebSocketSession(System.Action<string> send)
         {
-            this.connection = connection;
+            this.send = send;
         }
 
-        public string Host => connection.Host;
+        public string Host { get; internal set; }
 
-        public IPEndPoint RemoteEndPoint => connection.RemoteEndPoint;
+        public IPEndPoint RemoteEndPoint { get; internal set; }
 
-        public void Send(string message) => connection.SendText(message);
-    }
-
-    internal class Connection : WebSocketBehavior
-    {
-        private WebSocketServer server;
-        private WebSocketSession session;
-
-        internal void Attach(WebSocketServer server)
-        {
-            this.server = server;
-            session = new WebSocketSession(this);
-        }
-
-        // Read when the client connects, so they still answer once its socket is closed.
-        internal string Host { get; private set; }
-
-        internal IPEndPoint RemoteEndPoint { get; private set; }
-
-        internal void SendText(string message) => Send(message);
-
-        protected override void OnOpen()
-        {
-            Host = Context.Host;
-            RemoteEndPoint = Context.UserEndPoint;
-            server.OnNewSessionConnected(session);
-        }
-
-        protected override void OnMessage(MessageEventArgs e)
-        {
-            if (e.IsText)
-                server.OnNewMessageReceived(session, e.Data);
-            else if (e.IsBinary)
-                server.OnNewDataReceived(session, e.RawData);
-        }
-
-        protected override void OnClose(CloseEventArgs e) =>
-            server.OnSessionClosed(session, server.State == ServerState.Running ? CloseReason.ClientClosing : CloseReason.ServerShutdown);
+        public void Send(string message) => send(message);
     }
 
     public class WebSocketServer
@@ -104,7 +68,7 @@ namespace SuperSocket.WebSocket
         public bool Setup(ServerConfig config)
         {
             listener = new WebSocketSharp.Server.WebSocketServer(IPAddress.Any, config.Port) { ReuseAddress = true };
-            listener.AddWebSocketService<Connection>("/", connection => connection.Attach(this));
+            listener.AddWebSocketService<Connection>("/", connection => connection.Server = this);
             State = ServerState.NotStarted;
             return true;
         }
@@ -122,9 +86,37 @@ namespace SuperSocket.WebSocket
             listener.Stop();
         }
 
-        internal void OnNewSessionConnected(WebSocketSession session) => NewSessionConnected?.Invoke(session);
-        internal void OnNewMessageReceived(WebSocketSession session, string message) => NewMessageReceived?.Invoke(session, message);
-        internal void OnNewDataReceived(WebSocketSession session, byte[] data) => NewDataReceived?.Invoke(session, data);
-        internal void OnSessionClosed(WebSocketSession session, CloseReason reason) => SessionClosed?.Invoke(session, reason);
+        /// <summary>
+        /// The WebSocketSharp connection that carries one session and raises its events.
+        /// </summary>
+        private class Connection : WebSocketBehavior
+        {
+            private readonly WebSocketSession session;
+
+            public Connection()
+            {
+                session = new WebSocketSession(Send);
+            }
+
+            internal WebSocketServer Server { get; set; }
+
+            protected override void OnOpen()
+            {
+                session.Host = Context.Host;
+                session.RemoteEndPoint = Context.UserEndPoint;
+                Server.NewSessionConnected?.Invoke(session);
+            }
+
+            protected override void OnMessage(MessageEventArgs e)
+            {
+                if (e.IsText)
+                    Server.NewMessageReceived?.Invoke(session, e.Data);
+                else if (e.IsBinary)
+                    Server.NewDataReceived?.Invoke(session, e.RawData);
+            }
+
+            protected override void OnClose(CloseEventArgs e) =>
+                Server.SessionClosed?.Invoke(session, Server.State == ServerState.Running ? CloseReason.ClientClosing : CloseReason.ServerShutdown);
+        }
     }
 }
