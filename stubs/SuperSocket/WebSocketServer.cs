@@ -96,6 +96,7 @@ namespace SuperSocket.WebSocket
             public Connection()
             {
                 session = new WebSocketSession(Send);
+                IgnoreExtensions = true;
             }
 
             internal WebSocketServer Server { get; set; }
