@@ -25,15 +25,16 @@ namespace Ellalix.Service.Manager
         {
             try
             {
-                AssemblyInstaller objInstaller = new AssemblyInstaller();
-                objInstaller.UseNewContext = true;
-                //程序路径
-                objInstaller.Path = filepath;
-                objInstaller.Install(stateSaver);
-                // Commit must follow a successful Install with the same stateSaver, which Install
-                // fills in. If Install throws, Commit and Dispose are skipped.
-                objInstaller.Commit(stateSaver);
-                objInstaller.Dispose();
+                using (AssemblyInstaller objInstaller = new AssemblyInstaller())
+                {
+                    objInstaller.UseNewContext = true;
+                    //程序路径
+                    objInstaller.Path = filepath;
+                    objInstaller.Install(stateSaver);
+                    // Commit must follow a successful Install with the same stateSaver, which
+                    // Install fills in. If Install throws, Commit is skipped.
+                    objInstaller.Commit(stateSaver);
+                }
             }
             catch { throw; }
         }
@@ -42,13 +43,14 @@ namespace Ellalix.Service.Manager
         {
             try
             {
-                AssemblyInstaller objInstaller = new AssemblyInstaller();
-                objInstaller.UseNewContext = true;
-                //App程序路径，或者DLL所在的路径
-                objInstaller.Path = filepath;
-                // Passing null gives Uninstall no saved install state to work from.
-                objInstaller.Uninstall(null);
-                objInstaller.Dispose();
+                using (AssemblyInstaller objInstaller = new AssemblyInstaller())
+                {
+                    objInstaller.UseNewContext = true;
+                    //App程序路径，或者DLL所在的路径
+                    objInstaller.Path = filepath;
+                    // Passing null gives Uninstall no saved install state to work from.
+                    objInstaller.Uninstall(null);
+                }
             }
             catch { throw; }
         }
@@ -58,20 +60,26 @@ namespace Ellalix.Service.Manager
             bool ret = false;
             try
             {
-                ServiceController ctrl = new ServiceController(ServiceName);
-                // A service still stopping is told to Start as well. The service manager may
-                // reject that until it reaches Stopped, and the exception reaches the caller.
-                if (ctrl.Status.Equals(ServiceControllerStatus.Stopped) || ctrl.Status.Equals(ServiceControllerStatus.StopPending))
+                using (ServiceController ctrl = new ServiceController(ServiceName))
                 {
-                    ctrl.Start(); //启动服务
+                    // A service still stopping is waited for, since the service manager rejects
+                    // Start until it reaches Stopped.
+                    if (ctrl.Status.Equals(ServiceControllerStatus.StopPending))
+                    {
+                        ctrl.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
+                    }
+                    if (ctrl.Status.Equals(ServiceControllerStatus.Stopped))
+                    {
+                        ctrl.Start(); //启动服务
+                    }
+                    // Status is cached by ServiceController; without Refresh the result would
+                    // reflect the state read before Start.
+                    ctrl.Refresh();
+                    // StartPending counts as success because Start does not wait for the service
+                    // to finish starting.
+                    ret = ctrl.Status.Equals(ServiceControllerStatus.Running)
+                            || ctrl.Status.Equals(ServiceControllerStatus.StartPending);
                 }
-                // Status is cached by ServiceController; without Refresh the result would reflect
-                // the state read before Start.
-                ctrl.Refresh();
-                // StartPending counts as success because Start does not wait for the service to
-                // finish starting.
-                ret = ctrl.Status.Equals(ServiceControllerStatus.Running)
-                        || ctrl.Status.Equals(ServiceControllerStatus.StartPending);
             }
             catch { throw; }
             return ret;
@@ -83,16 +91,18 @@ namespace Ellalix.Service.Manager
             bool ret = false;
             try
             {
-                ServiceController ctrl = new ServiceController(ServiceName);
-                if (!ctrl.Status.Equals(ServiceControllerStatus.Stopped))
+                using (ServiceController ctrl = new ServiceController(ServiceName))
                 {
-                    ctrl.Stop();
+                    if (!ctrl.Status.Equals(ServiceControllerStatus.Stopped))
+                    {
+                        ctrl.Stop();
+                    }
+                    ctrl.Refresh();
+                    // StopPending counts as success because Stop does not wait for the service to
+                    // stop.
+                    ret = ctrl.Status.Equals(ServiceControllerStatus.Stopped)
+                            || ctrl.Status.Equals(ServiceControllerStatus.StopPending);
                 }
-                ctrl.Refresh();
-                // StopPending counts as success because Stop does not wait for the service to
-                // stop.
-                ret = ctrl.Status.Equals(ServiceControllerStatus.Stopped)
-                        || ctrl.Status.Equals(ServiceControllerStatus.StopPending);
             }
             catch { throw; }
             return ret;
@@ -106,8 +116,10 @@ namespace Ellalix.Service.Manager
             ServiceControllerStatus status = new ServiceControllerStatus();
             try
             {
-                ServiceController ctrl = new ServiceController(ServiceName);
-                status = ctrl.Status;
+                using (ServiceController ctrl = new ServiceController(ServiceName))
+                {
+                    status = ctrl.Status;
+                }
             }
             catch { }//不做任何处理
             return status;
@@ -232,8 +244,10 @@ namespace Ellalix.Service.Manager
                 string keyName = @"SYSTEM\CurrentControlSet\Services\" + ServiceName;
                 // OpenSubKey returns null when the service key is absent. The following GetValue
                 // then throws and the catch turns it into an empty path.
-                RegistryKey Key = Registry.LocalMachine.OpenSubKey(keyName);
-                fileNamePath = Key.GetValue("ImagePath").ToString();
+                using (RegistryKey Key = Registry.LocalMachine.OpenSubKey(keyName))
+                {
+                    fileNamePath = Key.GetValue("ImagePath").ToString();
+                }
                 // ImagePath is often quoted when the path holds spaces. Only quotes are removed,
                 // so command-line arguments after the executable stay in the text and end up in
                 // the FileInfo name.
