@@ -4,8 +4,8 @@ using System.Configuration;
 namespace Ellalix.ReaderService
 {
     /// <summary>
-    /// Reads and writes appSettings in the running executable's config file. Both methods swallow
-    /// every exception.
+    /// Reads and writes appSettings in the running executable's config file. GetValue swallows
+    /// every exception; SetValue passes on a failure to open or save the file.
     /// </summary>
     public class ConfigHelper
     {
@@ -37,8 +37,6 @@ namespace Ellalix.ReaderService
         /// <param name="value">参数值</param>
         public static void SetValue(string key, string value)
         {
-            // Any failure to open or save the config file is ignored silently, so the new value
-            // may not be persisted.
             try
             {
                 Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
@@ -57,6 +55,7 @@ namespace Ellalix.ReaderService
             }
             catch
             {
+                throw;
             }
         }
     }

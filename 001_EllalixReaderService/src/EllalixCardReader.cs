@@ -11,7 +11,8 @@ namespace Ellalix.ReaderService
 {
     /// <summary>
     /// Wraps ReaderHelper with one device handle per instance; every card call passes the key,
-    /// sectors and wait time held here, and each logs its result with the key masked as "******".
+    /// sectors and wait time held here, and each logs its result with the key and the card
+    /// password masked as "******".
     /// </summary>
     public class EllalixCardReader
     {
@@ -179,7 +180,7 @@ namespace Ellalix.ReaderService
 
             int iRet = -1;
 
-            Global.SaveLog(string.Format("[ReaderHelper.InitPosUserCard]设备:{0} Key:{1} Sec:{2} InitData:{3}", CardDevice, "******", Sector, _CardInfo), false);
+            Global.SaveLog(string.Format("[ReaderHelper.InitPosUserCard]设备:{0} Key:{1} Sec:{2} InitData:{3}", CardDevice, "******", Sector, MaskPassword(_CardInfo)), false);
 
             // A JSON literal "null" leaves InitData null, which fails in the try and gives -1000.
             EllalixCardHelper.CardEntity InitData = JsonHelper.ToObject<EllalixCardHelper.CardEntity>(_CardInfo);
@@ -221,7 +222,7 @@ namespace Ellalix.ReaderService
 
                 if (iRet == 0)
                 {
-                    Global.SaveLog(string.Format("[ReaderHelper.InitPosUserCard]设备:{0} Key:{1} Sec:{2} InitData:{3}", CardDevice, "******", Sector, JsonHelper.ToJson(InitData)), false);
+                    Global.SaveLog(string.Format("[ReaderHelper.InitPosUserCard]设备:{0} Key:{1} Sec:{2} InitData:{3}", CardDevice, "******", Sector, MaskPassword(JsonHelper.ToJson(InitData))), false);
 
                     uint UserCardSerial = 0;
 
@@ -244,6 +245,14 @@ namespace Ellalix.ReaderService
             }
 
             return JsonHelper.ToJson(new { Code = iRet, Data = InitData });
+        }
+
+        /// <summary>
+        /// Card data JSON for the log, with the Password value replaced by "******".
+        /// </summary>
+        private static string MaskPassword(string CardInfo)
+        {
+            return Regex.Replace(CardInfo, @"(""Password""\s*:\s*)(""(?:[^""\\]|\\.)*""|[^,}\s]+)", @"$1""******""", RegexOptions.IgnoreCase);
         }
 
         /// <summary>
@@ -445,9 +454,8 @@ namespace Ellalix.ReaderService
         /// <returns></returns>
         public int PrintCard(string PrinterName, string PageData, int PrintType)
         {
-            // Starts at 1, so an empty or unreadable image still returns 1 even though nothing
-            // prints.
-            int nRet = 1;
+            // Starts at -1; only a printed page sets 1, so an empty or unreadable image returns -1.
+            int nRet = -1;
             try
             {
                 if (!string.IsNullOrEmpty(PageData))
@@ -660,26 +668,23 @@ namespace Ellalix.ReaderService
         }
 
         /// <summary>
-        /// Returns null when the bytes are not a readable image. The stream is disposed on return
-        /// while the Bitmap still holds it, so later use of the bitmap can fail for formats that
-        /// read lazily.
+        /// Returns null when the bytes are not a readable image. The stream is left open, since
+        /// the Bitmap reads from it for as long as it lives; it holds only managed memory.
         /// </summary>
         public Bitmap ToBitmap(byte[] Bytes)
         {
-            using (MemoryStream MS = new MemoryStream())
+            MemoryStream MS = new MemoryStream();
+            try
             {
-                try
-                {
-                    MS.Write(Bytes, 0, Bytes.Length);
-                    return new Bitmap(MS);
-                }
-                catch (Exception)
-                {
-                }
-                finally
-                {
-                    Bytes = null;
-                }
+                MS.Write(Bytes, 0, Bytes.Length);
+                return new Bitmap(MS);
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                Bytes = null;
             }
 
             return null;

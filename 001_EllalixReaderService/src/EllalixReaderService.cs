@@ -20,8 +20,8 @@ namespace Ellalix.ReaderService
 
         protected override void OnStart(string[] args)
         {
-            // Failures are logged and not rethrown, so OnStart returns normally even when the
-            // server did not start.
+            // Failures are logged and rethrown, so the service manager reports that the service
+            // failed to start instead of Running while no server listens.
             try
             {
                 Global.SaveLog($"准备启动 {ServiceName}.", false);
@@ -31,12 +31,16 @@ namespace Ellalix.ReaderService
                 {
                     Global.Loaded = Global.Load();
                 }
-                WebSocketService.Instance.Start();
+                if (!WebSocketService.Instance.Start())
+                {
+                    throw new InvalidOperationException("WebSocket server did not start");
+                }
                 Global.SaveLog($"{ServiceName} 已经启动.", false);
             }
             catch (Exception ex)
             {
                 Global.SaveLog($"{ServiceName} 服务器启动失败:{ex.Message}.", false);
+                throw;
             }
         }
 

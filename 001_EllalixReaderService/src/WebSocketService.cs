@@ -42,6 +42,11 @@ namespace Ellalix.ReaderService
         private SecondCardReader IDCardReader { get; set; }
 
         /// <summary>
+        /// 读卡器只有一个: 各会话的命令依次执行
+        /// </summary>
+        private readonly object ReaderLock = new object();
+
+        /// <summary>
         /// 启动服务
         /// </summary>
         /// <returns></returns>
@@ -61,6 +66,8 @@ namespace Ellalix.ReaderService
             if (SocketServer.State == ServerState.NotInitialized)
             {
                 ServerConfig SSC = new ServerConfig();
+                // 只接受本机的连接
+                SSC.Ip = "127.0.0.1";
                 SSC.Port = 12400;
                 SSC.MaxRequestLength = 4096000;
                 SSC.SendBufferSize = 1024 * 400;
@@ -132,6 +139,7 @@ namespace Ellalix.ReaderService
             string Message = string.Empty;
             Global.SaveLog(string.Format("{0}[{1}] Received:{2}!", session.Host, session.RemoteEndPoint.Address, (value ?? string.Empty).Length), false);
 
+            lock (ReaderLock)
             try
             {
                 if (ICCardReader == null)
@@ -484,6 +492,11 @@ namespace Ellalix.ReaderService
         {
             string Message = string.Empty;
             Global.SaveLog(string.Format("{0}[{1}] Connected!", session.Host, session.RemoteEndPoint.Address), false);
+            // 浏览器页面只能来自AllowOrigins设置中的来源(逗号分隔); 不带Origin的是本机程序
+            if (!string.IsNullOrEmpty(session.Origin) && !Array.Exists(ConfigHelper.GetValue("AllowOrigins").Split(','), Origin => Origin.Trim().Equals(session.Origin, StringComparison.OrdinalIgnoreCase)))
+            {
+                session.Close();
+            }
         }
         #endregion
 

@@ -19,6 +19,7 @@ namespace SuperSocket.SocketBase.Config
 {
     public class ServerConfig
     {
+        public string Ip { get; set; }
         public int Port { get; set; }
         public int MaxRequestLength { get; set; }
         public int SendBufferSize { get; set; }
@@ -32,23 +33,32 @@ namespace SuperSocket.WebSocket
     public delegate void SessionHandler<T>(WebSocketSession session, T value);
 
     /// <summary>
-    /// One connected client. Host and RemoteEndPoint are read when it connects, so they still
-    /// answer once its socket is closed.
+    /// One connected client. Host, Origin and RemoteEndPoint are read when it connects, so they
+    /// still answer once its socket is closed.
     /// </summary>
     public class WebSocketSession
     {
         private readonly System.Action<string> send;
+        private readonly System.Action close;
 
-        internal WebSocketSession(System.Action<string> send)
+        internal WebSocketSession(System.Action<string> send, System.Action close)
         {
             this.send = send;
+            this.close = close;
         }
 
         public string Host { get; internal set; }
 
+        /// <summary>
+        /// The handshake's Origin header, null when the client sent none.
+        /// </summary>
+        public string Origin { get; internal set; }
+
         public IPEndPoint RemoteEndPoint { get; internal set; }
 
         public void Send(string message) => send(message);
+
+        public void Close() => close();
     }
 
     public class WebSocketServer
@@ -63,11 +73,11 @@ namespace SuperSocket.WebSocket
         public ServerState State { get; private set; } = ServerState.NotInitialized;
 
         /// <summary>
-        /// Listens on every address at config.Port, path "/".
+        /// Listens on config.Ip at config.Port, path "/".
         /// </summary>
         public bool Setup(ServerConfig config)
         {
-            listener = new WebSocketSharp.Server.WebSocketServer(IPAddress.Any, config.Port) { ReuseAddress = true };
+            listener = new WebSocketSharp.Server.WebSocketServer(IPAddress.Parse(config.Ip), config.Port) { ReuseAddress = true };
             listener.AddWebSocketService<Connection>("/", connection => connection.Server = this);
             State = ServerState.NotStarted;
             return true;
@@ -95,7 +105,7 @@ namespace SuperSocket.WebSocket
 
             public Connection()
             {
-                session = new WebSocketSession(Send);
+                session = new WebSocketSession(Send, () => Context.WebSocket.Close());
                 IgnoreExtensions = true;
             }
 
@@ -104,6 +114,7 @@ namespace SuperSocket.WebSocket
             protected override void OnOpen()
             {
                 session.Host = Context.Host;
+                session.Origin = Context.Origin;
                 session.RemoteEndPoint = Context.UserEndPoint;
                 Server.NewSessionConnected?.Invoke(session);
             }

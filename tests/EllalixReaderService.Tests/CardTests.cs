@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -29,11 +32,28 @@ namespace Ellalix.ReaderService.Tests
         }
 
         [Fact]
-        public void InitAnswersTheCardSerial()
+        public void InitAnswersTheCardSerialAndLogsNoPassword()
         {
-            JObject reply = JObject.Parse(Ask("INITPOSUSERCARD", Key, NewCard()));
+            string password = Guid.NewGuid().ToString("N").Substring(0, 6);
+            JObject reply = JObject.Parse(Ask("INITPOSUSERCARD", Key, NewCard(password: password)));
             Assert.Equal(0, (int)reply["Code"]);
             Assert.Equal(Serial, (string)reply["Data"]["CardSerial"]);
+
+            string log = Path.Combine(Path.GetDirectoryName(typeof(WebSocketService).Assembly.Location), "Log", DateTime.Now.ToString("yyyyMMdd") + ".txt");
+            using (StreamReader reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                string text = reader.ReadToEnd();
+                Assert.Contains("\"Password\":\"******\"", text);
+                Assert.DoesNotContain(password, text);
+            }
+        }
+
+        [Fact]
+        public async Task PagesFromOtherOriginsGetNoAnswer()
+        {
+            string charge = JsonConvert.SerializeObject(new { Command = "SAVEPOSUSERCARD", Context = Key, Parameter = new { CardSerial = Serial, Balance = 100 } });
+            Assert.Equal(string.Empty, await AskAsync(charge, "http://example.com"));
+            Assert.Equal(0m, (decimal)Query(Key)["Balance"]);
         }
 
         [Fact]

@@ -33,11 +33,19 @@ namespace Ellalix.ReaderService.Tests
             return AskAsync(JsonConvert.SerializeObject(new { Command = command, Context = context, Parameter = parameter })).GetAwaiter().GetResult();
         }
 
-        public static async Task<string> AskAsync(string message)
+        /// <summary>
+        /// Sends the message as a page from origin would, or as a local program when it is null;
+        /// a connection that the service closes answers "".
+        /// </summary>
+        public static async Task<string> AskAsync(string message, string origin = null)
         {
             using (ClientWebSocket socket = new ClientWebSocket())
             using (CancellationTokenSource timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60)))
             {
+                if (origin != null)
+                {
+                    socket.Options.SetRequestHeader("Origin", origin);
+                }
                 await socket.ConnectAsync(new Uri("ws://127.0.0.1:12400/"), timeout.Token);
                 await socket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(message)), WebSocketMessageType.Text, true, timeout.Token);
                 byte[] buffer = new byte[1 << 20];
