@@ -507,7 +507,6 @@ namespace Ellalix.ReaderService
                                         // it is drawn; with 1 it is drawn as it is.
                                         PrintBmp.RotateFlip(RotateFlipType.Rotate270FlipNone);
                                     }
-                                    Rectangle PrintBmpArea = new Rectangle(0, 0, PrintBmp.Width, PrintBmp.Height);
                                     e.Graphics.DrawImage(PrintBmp, PrintArea);
                                     nRet = 1;
                                 }
@@ -600,9 +599,6 @@ namespace Ellalix.ReaderService
                                     {
                                         e.Graphics.DrawImage(HeadImage, new Rectangle(12, 72, 88, 128));
                                     }
-                                    StringFormat SimpleString = new StringFormat();
-                                    SimpleString.Alignment = StringAlignment.Near;
-                                    SimpleString.LineAlignment = StringAlignment.Far;
                                     if (!string.IsNullOrEmpty(PrintData.PostName))
                                     {
                                         // Each "/" in PostName starts a new line on the badge.
@@ -644,7 +640,6 @@ namespace Ellalix.ReaderService
                                     break;
                                 case 6:
                                     PageArea = new Rectangle(0, 0, 204, 312);
-                                    Font NoFont = new Font("黑体", 10, FontStyle.Regular);
                                     e.Graphics.DrawString(string.Format("No.{0}", PrintData.Code), new Font("黑体", 10, FontStyle.Regular), Brushes.Black, new PointF(15, PageArea.Height / 2 + 135));
                                     break;
                             }

@@ -273,16 +273,15 @@ namespace Ellalix.ReaderService
         {
             get
             {
-                int GroupSize = GphotoSize;
                 // The capacity and the length passed to getBMPPhotoBase64 both come from
-                // GroupSize, so the native call stays inside the builder.
-                StringBuilder dataString = new StringBuilder(GroupSize);
+                // GphotoSize, so the native call stays inside the builder.
+                StringBuilder dataString = new StringBuilder(GphotoSize);
                 try
                 {
                     // The photo is fetched again on every get, so reading PeoplePhoto and
                     // PeoplePhotoBase64 together makes both native calls twice.
                     ICRInterface.GetBmpPhotoExt();
-                    ICRInterface.getBMPPhotoBase64(dataString, GroupSize);
+                    ICRInterface.getBMPPhotoBase64(dataString, GphotoSize);
                     // FromBase64String throws FormatException on text that is not valid base64,
                     // and empty text decodes to an empty array. The exception is caught below and
                     // the property returns null.
@@ -303,12 +302,11 @@ namespace Ellalix.ReaderService
             get
             {
                 string PerString = string.Empty;
-                int GroupSize = GphotoSize;
-                StringBuilder dataString = new StringBuilder(GroupSize);
+                StringBuilder dataString = new StringBuilder(GphotoSize);
                 try
                 {
                     ICRInterface.GetBmpPhotoExt();
-                    ICRInterface.getBMPPhotoBase64(dataString, GroupSize);
+                    ICRInterface.getBMPPhotoBase64(dataString, GphotoSize);
                     PerString = dataString.ToString();
                 }
                 catch

@@ -19,7 +19,7 @@ namespace Ellalix.ReaderService
         {
             // Without a target type, Json.NET returns a JObject, a JArray or a primitive value.
             // Null input returns null instead of throwing.
-            return Json == null ? null : (object)JsonConvert.DeserializeObject(Json);
+            return Json == null ? null : JsonConvert.DeserializeObject(Json);
         }
 
         /// <summary>

@@ -121,7 +121,6 @@ namespace Ellalix.ReaderService
 
         private void Server_SessionClosed(WebSocketSession session, SuperSocket.SocketBase.CloseReason value)
         {
-            string Message = string.Empty;
             Global.SaveLog(string.Format("{0}[{1}] Closed!", session.Host, session.RemoteEndPoint.Address), false);
         }
 
@@ -136,7 +135,6 @@ namespace Ellalix.ReaderService
         /// <param name="value"></param>
         private void Server_NewMessageReceived(WebSocketSession session, string value)
         {
-            string Message = string.Empty;
             Global.SaveLog(string.Format("{0}[{1}] Received:{2}!", session.Host, session.RemoteEndPoint.Address, (value ?? string.Empty).Length), false);
 
             lock (ReaderLock)
@@ -490,7 +488,6 @@ namespace Ellalix.ReaderService
         /// <param name="session"></param>
         private void Server_NewSessionConnected(WebSocketSession session)
         {
-            string Message = string.Empty;
             Global.SaveLog(string.Format("{0}[{1}] Connected!", session.Host, session.RemoteEndPoint.Address), false);
             // 浏览器页面只能来自AllowOrigins设置中的来源(逗号分隔); 不带Origin的是本机程序
             if (!string.IsNullOrEmpty(session.Origin) && !Array.Exists(ConfigHelper.GetValue("AllowOrigins").Split(','), Origin => Origin.Trim().Equals(session.Origin, StringComparison.OrdinalIgnoreCase)))
