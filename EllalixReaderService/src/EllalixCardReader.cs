@@ -269,24 +269,24 @@ namespace Ellalix.ReaderService
 
             int iRet = -1;
 
-            EllalixCardHelper.CardEntity InitData = JsonHelper.ToObject<EllalixCardHelper.CardEntity>(_CardInfo);
+            EllalixCardHelper.CardEntity ChargeData = JsonHelper.ToObject<EllalixCardHelper.CardEntity>(_CardInfo);
 
             try
             {
-                if (InitData != null && InitData.CardSerial > 0)
+                if (ChargeData != null && ChargeData.CardSerial > 0)
                 {
                     int pstNewBalance = 0;
                     int pstNewUseCount = 0;
                     // Balance is cast to int here; a value outside int range does not survive the
                     // cast.
-                    iRet = ReaderHelper.SavePosUserCard(CardDevice, Encoding.ASCII.GetBytes(SystemKey), Sector, ExtendSector, InitData.CardSerial, (int)InitData.Balance, ref pstNewUseCount, ref pstNewBalance, WaitTime);
+                    iRet = ReaderHelper.SavePosUserCard(CardDevice, Encoding.ASCII.GetBytes(SystemKey), Sector, ExtendSector, ChargeData.CardSerial, (int)ChargeData.Balance, ref pstNewUseCount, ref pstNewBalance, WaitTime);
 
                     Global.SaveLog(string.Format("[ReaderHelper.SavePosUserCard]设备:{0} Key:{1} Sec:{2} 结果:{3}", CardDevice, "******", Sector, iRet), false);
 
                     if (iRet == 0)
                     {
-                        InitData.Balance = pstNewBalance;
-                        InitData.UseCount = pstNewUseCount;
+                        ChargeData.Balance = pstNewBalance;
+                        ChargeData.UseCount = pstNewUseCount;
                     }
                 }
             }
@@ -296,7 +296,7 @@ namespace Ellalix.ReaderService
                 Global.SaveLog(string.Format("[ReaderHelper.SavePosUserCard]设备:{0} Key:{1} Sec:{2} Error:{3}", CardDevice, "******", Sector, ex.Message), false);
             }
 
-            return JsonHelper.ToJson(new { Code = iRet, Data = InitData });
+            return JsonHelper.ToJson(new { Code = iRet, Data = ChargeData });
         }
 
         public int ResetPosUserCard(uint CardSerial)
@@ -331,18 +331,18 @@ namespace Ellalix.ReaderService
 
             int iRet = -1;
 
-            EllalixCardHelper.CardEntity InitData = JsonHelper.ToObject<EllalixCardHelper.CardEntity>(_CardInfo);
+            EllalixCardHelper.CardEntity EditData = JsonHelper.ToObject<EllalixCardHelper.CardEntity>(_CardInfo);
 
             try
             {
-                if (!InitData.ExpireTime.HasValue)
+                if (!EditData.ExpireTime.HasValue)
                 {
-                    InitData.ExpireTime = new DateTime(2099, 12, 31);
+                    EditData.ExpireTime = new DateTime(2099, 12, 31);
                 }
 
-                int Year = InitData.ExpireTime.Value.Year;
-                int Month = InitData.ExpireTime.Value.Month;
-                int Day = InitData.ExpireTime.Value.Day;
+                int Year = EditData.ExpireTime.Value.Year;
+                int Month = EditData.ExpireTime.Value.Month;
+                int Day = EditData.ExpireTime.Value.Day;
                 int ExpireTime = Year * 10000 + Month * 100 + Day;
 
                 iRet = 0;
@@ -352,19 +352,19 @@ namespace Ellalix.ReaderService
                     iRet = -26;
                 }
 
-                if (string.IsNullOrEmpty(InitData.UserCardNo) || InitData.UserCardNo.Length > 10)
+                if (string.IsNullOrEmpty(EditData.UserCardNo) || EditData.UserCardNo.Length > 10)
                 {
                     iRet = -5;
                 }
 
-                if (string.IsNullOrEmpty(InitData.Password) || InitData.Password.Length > 6)
+                if (string.IsNullOrEmpty(EditData.Password) || EditData.Password.Length > 6)
                 {
                     iRet = -5;
                 }
 
                 if (iRet == 0)
                 {
-                    iRet = ReaderHelper.ChangPosUserCard(CardDevice, Encoding.ASCII.GetBytes(SystemKey), Sector, ExtendSector, InitData.CardSerial, InitData.UserType, Encoding.ASCII.GetBytes(InitData.UserCardNo), Encoding.ASCII.GetBytes(InitData.Password), InitData.MaxUse, InitData.MaxCount, ExpireTime, WaitTime);
+                    iRet = ReaderHelper.ChangPosUserCard(CardDevice, Encoding.ASCII.GetBytes(SystemKey), Sector, ExtendSector, EditData.CardSerial, EditData.UserType, Encoding.ASCII.GetBytes(EditData.UserCardNo), Encoding.ASCII.GetBytes(EditData.Password), EditData.MaxUse, EditData.MaxCount, ExpireTime, WaitTime);
                 }
 
                 Global.SaveLog(string.Format("[ReaderHelper.ChangPosUserCard]设备:{0} Key:{1} Sec:{2} 结果:{3}", CardDevice, "******", Sector, iRet), false);

@@ -180,7 +180,7 @@ namespace Ellalix.ReaderService
                     #region 读卡 根据系统密钥 
                     if (ReaderCommand == "QUERYUSERCARD")
                     {
-                        string colorCard = string.Empty;
+                        string CardJson = string.Empty;
                         ReaderServiceHelper.ReaderOption ICCardOption = JsonHelper.ToObject<ReaderServiceHelper.ReaderOption>(commData.Context.ToString());
                         int res = ICCardReader.OpenComm(ICCardOption.port, ICCardOption.buad);
                         try
@@ -191,7 +191,7 @@ namespace Ellalix.ReaderService
                                 ICCardReader.SystemKey = ICCardOption.systemkey;
                                 ICCardReader.Sector = ICCardOption.cardsector;
                                 ICCardReader.ExtendSector = ICCardOption.extendsector;
-                                colorCard = ICCardReader.QueryUserCard();
+                                CardJson = ICCardReader.QueryUserCard();
                             }
                         }
                         catch (Exception ex)
@@ -200,7 +200,7 @@ namespace Ellalix.ReaderService
                         }
                         finally
                         {
-                            session.Send(colorCard);
+                            session.Send(CardJson);
                             ICCardReader.CloseComm();
                         }
                     }
@@ -209,7 +209,7 @@ namespace Ellalix.ReaderService
                     #region 初始化卡 根据系统密钥
                     if (ReaderCommand == "INITPOSUSERCARD")
                     {
-                        string colorCard = string.Empty;
+                        string CardJson = string.Empty;
                         ReaderServiceHelper.ReaderOption ICCardOption = JsonHelper.ToObject<ReaderServiceHelper.ReaderOption>(commData.Context.ToString());
                         string InitCard = commData.Parameter.ToString();
                         int res = ICCardReader.OpenComm(ICCardOption.port, ICCardOption.buad);
@@ -221,7 +221,7 @@ namespace Ellalix.ReaderService
                                 ICCardReader.SystemKey = ICCardOption.systemkey;
                                 ICCardReader.Sector = ICCardOption.cardsector;
                                 ICCardReader.ExtendSector = ICCardOption.extendsector;
-                                colorCard = ICCardReader.InitPosUserCard(InitCard);
+                                CardJson = ICCardReader.InitPosUserCard(InitCard);
                             }
                         }
                         catch (Exception ex)
@@ -230,7 +230,7 @@ namespace Ellalix.ReaderService
                         }
                         finally
                         {
-                            session.Send(colorCard);
+                            session.Send(CardJson);
                             ICCardReader.CloseComm();
                         }
                     }
@@ -239,7 +239,7 @@ namespace Ellalix.ReaderService
                     #region 卡片充值 卡片付款 根据系统密钥
                     if (ReaderCommand == "SAVEPOSUSERCARD")
                     {
-                        string colorCard = string.Empty;
+                        string CardJson = string.Empty;
                         ReaderServiceHelper.ReaderOption ICCardOption = JsonHelper.ToObject<ReaderServiceHelper.ReaderOption>(commData.Context.ToString());
                         string ChargeData = commData.Parameter.ToString();
                         int res = ICCardReader.OpenComm(ICCardOption.port, ICCardOption.buad);
@@ -251,7 +251,7 @@ namespace Ellalix.ReaderService
                                 ICCardReader.SystemKey = ICCardOption.systemkey;
                                 ICCardReader.Sector = ICCardOption.cardsector;
                                 ICCardReader.ExtendSector = ICCardOption.extendsector;
-                                colorCard = ICCardReader.SavePosUserCard(ChargeData);
+                                CardJson = ICCardReader.SavePosUserCard(ChargeData);
                             }
                         }
                         catch (Exception ex)
@@ -260,7 +260,7 @@ namespace Ellalix.ReaderService
                         }
                         finally
                         {
-                            session.Send(colorCard);
+                            session.Send(CardJson);
                             ICCardReader.CloseComm();
                         }
                     }
@@ -269,7 +269,7 @@ namespace Ellalix.ReaderService
                     #region 卡片回收 根据系统密钥
                     if (ReaderCommand == "RESETPOSUSERCARD")
                     {
-                        int RecardRes = -1;
+                        int ResetRes = -1;
                         ReaderServiceHelper.ReaderOption ICCardOption = JsonHelper.ToObject<ReaderServiceHelper.ReaderOption>(commData.Context.ToString());
 
                         UInt32 CardSerial = 0;
@@ -287,7 +287,7 @@ namespace Ellalix.ReaderService
                                 ICCardReader.SystemKey = ICCardOption.systemkey;
                                 ICCardReader.Sector = ICCardOption.cardsector;
                                 ICCardReader.ExtendSector = ICCardOption.extendsector;
-                                RecardRes = ICCardReader.ResetPosUserCard(CardSerial);
+                                ResetRes = ICCardReader.ResetPosUserCard(CardSerial);
                             }
                         }
                         catch (Exception ex)
@@ -296,7 +296,7 @@ namespace Ellalix.ReaderService
                         }
                         finally
                         {
-                            session.Send(RecardRes.ToString());
+                            session.Send(ResetRes.ToString());
                             ICCardReader.CloseComm();
                         }
                     }
@@ -308,7 +308,7 @@ namespace Ellalix.ReaderService
                         int EditRes = -1;
                         ReaderServiceHelper.ReaderOption ICCardOption = JsonHelper.ToObject<ReaderServiceHelper.ReaderOption>(commData.Context.ToString());
 
-                        string InitCard = commData.Parameter.ToString();
+                        string EditCard = commData.Parameter.ToString();
                         int res = ICCardReader.OpenComm(ICCardOption.port, ICCardOption.buad);
                         try
                         {
@@ -318,7 +318,7 @@ namespace Ellalix.ReaderService
                                 ICCardReader.SystemKey = ICCardOption.systemkey;
                                 ICCardReader.Sector = ICCardOption.cardsector;
                                 ICCardReader.ExtendSector = ICCardOption.extendsector;
-                                EditRes = ICCardReader.ChangPosUserCard(InitCard);
+                                EditRes = ICCardReader.ChangPosUserCard(EditCard);
                             }
                         }
                         catch (Exception ex)
