@@ -88,7 +88,7 @@ namespace Ellalix.ReaderService
             }
         }
 
-        #region IdBean的实现属性
+        #region ICardRepository的实现属性
         /// <summary>
         /// Each getter queries the library on every access, so values are valid only between a
         /// successful ReadContent and CloseComm. Reading twice queries the device twice.

@@ -483,7 +483,7 @@ namespace Ellalix.ReaderService
                             PrintDoc.EndPrint += new PrintEventHandler((o, e) =>
                             {
                                 // The bitmap is freed in EndPrint, not after Print(), because
-                                // Print() stays in use by the page handler until printing ends.
+                                // the page handler draws it until printing ends.
                                 if (PrintBmp != null)
                                 {
                                     PrintBmp.Dispose();

@@ -14,7 +14,7 @@ namespace Ellalix.ReaderService
         //photo buffer size
         private const int GphotoSize = 1024 * 256;
 
-        //讀卡機初始化藉
+        //讀卡機初始化
         public int InitComm(int Port = -1)
         {
             int status;
