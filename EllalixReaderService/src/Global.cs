@@ -13,7 +13,7 @@ namespace Ellalix.ReaderService
         /// <summary>
         /// Logging stays on from startup until Load reads the SaveLog setting.
         /// </summary>
-        public static bool Loged { get; set; } = true;
+        public static bool LogEnabled { get; set; } = true;
         #region 获取运行程序的绝对路径
         /// <summary>
         /// 获取运行程序的绝对路径
@@ -58,7 +58,7 @@ namespace Ellalix.ReaderService
             {
                 try
                 {
-                    if (Loged)
+                    if (LogEnabled)
                     {
                         SaveLog(sLog);
                     }
@@ -121,7 +121,7 @@ namespace Ellalix.ReaderService
             bool bRes = true;
             // A missing SaveLog key reads as an empty string, which ToBool turns into false.
             // Logging is then off unless the key holds 1, 是, yes or true.
-            Loged = Extensions.ToBool(ConfigHelper.GetValue("SaveLog"));           
+            LogEnabled = Extensions.ToBool(ConfigHelper.GetValue("SaveLog"));           
             return bRes;
         }
 
